@@ -115,9 +115,9 @@ namespace Example
         }
 
         /// <summary>
-        /// One small level, the same for every "zone-level" name: a floor and a wall, a realm 1
-        /// ledge, a realm 2 block, a boost, a death block, a moving platform, a turning sprite and
-        /// the checkpoint, within bounds wider than the view.
+        /// One small level, the same for every "zone-level" name, within bounds wider than the view.
+        /// Left of the start: a realm 1 ledge overhead and the wall. Right of it: a realm 2 block, the
+        /// death block, a boost upward, a moving platform, a turning sprite and the checkpoint.
         /// </summary>
         static void Level()
         {
@@ -176,21 +176,22 @@ namespace Example
             Box(Make("Floor", 15, -4.5f, 50, 1, cam.solids_go, "square"), wall_layer);
             Box(Make("Wall", -9.5f, 15, 1, 40, cam.solids_go, "square"), wall_layer);
             cam.traps_go = Make("Traps", 0, 0);
-            Box(Make("Spikes", 15, -3.75f, 1, 0.5f, cam.traps_go, "spikes"), 0).AddComponent<Death>();
+            Box(Make("Spikes", 9, -3.75f, 1, 0.5f, cam.traps_go, "spikes"), 0).AddComponent<Death>();
 
             Box(Make("Ledge", -5, -1.5f, 2, 1, sprite: "square"), wall_layer, false, "1");
-            Box(Make("Block", 5, -3.5f, 1, 1, sprite: "square"), wall_layer, false, "2");
-            GameObject boost = Box(Make("Boost", 10, -2.5f, 2, 3, sprite: "boost"), 0, true, "1");
+            Box(Make("Block", 4, -3.5f, 1, 1, sprite: "square"), wall_layer, false, "2");
+            GameObject boost = Box(Make("Boost", 14, -2.5f, 2, 3, sprite: "boost"), 0, true, "1");
             boost.GetComponent<SpriteRenderer>().color = new Color(0.3f, 0.8f, 1, 1);
             boost.AddComponent<Boost>().boost_2d = new Vector2(0, 1);
 
-            GameObject finish = Box(Make("Checkpoint", 25, -3.5f, 0.5f, 0.5f, sprite: "finish"), 0, true, "Checkpoint");
-            cam.finish_sprite = finish.GetComponent<SpriteRenderer>();
-
-            MoveUpDown platform = Box(Make("Platform", 20, 0, 3, 0.5f, sprite: "square"), wall_layer).AddComponent<MoveUpDown>();
+            MoveUpDown platform = Box(Make("Platform", 24, 0, 3, 0.5f, sprite: "square"), wall_layer).AddComponent<MoveUpDown>();
             platform.offset_2d = new Vector2(0, 3);
             platform.speed = 1;
-            Make("Spinner", 30, 2, 1, 1, sprite: "spinner").AddComponent<RotateSprite>().rpm = 10;
+            platform.offset = 0.25f;
+            Make("Spinner", 28, 2, 1, 1, sprite: "spinner").AddComponent<RotateSprite>().rpm = 10;
+
+            GameObject finish = Box(Make("Checkpoint", 32, -3.5f, 0.5f, 0.5f, sprite: "finish"), 0, true, "Checkpoint");
+            cam.finish_sprite = finish.GetComponent<SpriteRenderer>();
         }
 
         static Rigidbody2D Probe(GameObject player, float x, float y)

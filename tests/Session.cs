@@ -14,6 +14,9 @@ namespace Tests
     /// </summary>
     public sealed class Session : IDisposable
     {
+        public const string defaults = "int zones_unlocked 1\nfloat music_volume 0.75\nfloat sound_volume 1\n"
+            + "float screen_shake 1\nfloat force_feedback 1\nint gamepad 0\n";
+
         public readonly string prefs_path = Path.GetTempFileName();
         readonly StringWriter output = new StringWriter();
 
@@ -53,6 +56,19 @@ namespace Tests
                 Play("Vertical=-1", "*10");
             }
             return Play("Enter", "*6");
+        }
+
+        /// <summary>
+        /// From the start through the level select (moved by the lines given) into a level.
+        /// </summary>
+        public static Session Level(string prefs = defaults, params string[] select)
+        {
+            Session s = new Session(prefs);
+            s.Play("*2");
+            s.Open(0);
+            s.Play(select);
+            s.Play("Enter");
+            return s;
         }
 
         public string Prefs()

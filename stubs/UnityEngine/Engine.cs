@@ -139,6 +139,7 @@ namespace UnityEngine
                 if (!Root(o).kept) DestroyNow(o);
             }
             Application.loadedLevelName = name;
+            GUI.records.Clear();
             Build(scenes[name]);
             Print("loaded " + name);
         }
