@@ -116,8 +116,9 @@ namespace Example
 
         /// <summary>
         /// One small level, the same for every "zone-level" name, within bounds wider than the view.
-        /// Left of the start: a realm 1 ledge overhead and the wall. Right of it: a realm 2 block, the
-        /// death block, a boost upward, a moving platform, a turning sprite and the checkpoint.
+        /// Left of the start: a realm 1 ledge overhead and the death block at the floor's end. Right
+        /// of it: a realm 2 block, a boost upward, a moving platform, a turning sprite and the
+        /// checkpoint at the foot of the wall.
         /// </summary>
         static void Level()
         {
@@ -143,7 +144,7 @@ namespace Example
             cam.background_sprite = Make("Background", 0, 0, 20, 12, cam_go, "square").GetComponent<SpriteRenderer>();
 
             cam.min_x_transform = Make("Min X", -10, 0).transform;
-            cam.max_x_transform = Make("Max X", 40, 0).transform;
+            cam.max_x_transform = Make("Max X", 31, 0).transform;
             cam.min_y_transform = Make("Min Y", 0, -5).transform;
             cam.max_y_transform = Make("Max Y", 0, 35).transform;
 
@@ -173,24 +174,24 @@ namespace Example
             cam.player_sprite = player.sprite_go.GetComponent<SpriteRenderer>();
 
             cam.solids_go = Make("Solids", 0, 0);
-            Box(Make("Floor", 15, -4.5f, 50, 1, cam.solids_go, "square"), wall_layer);
-            Box(Make("Wall", -9.5f, 15, 1, 40, cam.solids_go, "square"), wall_layer);
+            Box(Make("Floor", 10.5f, -9, 41, 10, cam.solids_go, "square"), wall_layer);
+            Box(Make("Wall", 30.5f, 15, 1, 40, cam.solids_go, "square"), wall_layer);
             cam.traps_go = Make("Traps", 0, 0);
-            Box(Make("Spikes", 9, -3.75f, 1, 0.5f, cam.traps_go, "spikes"), 0).AddComponent<Death>();
+            Box(Make("Spikes", -9.5f, -3.75f, 1, 0.5f, cam.traps_go, "spikes"), 0).AddComponent<Death>();
 
-            Box(Make("Ledge", -5, -1.5f, 2, 1, sprite: "square"), wall_layer, false, "1");
+            Box(Make("Ledge", -4, -1.5f, 2, 1, sprite: "square"), wall_layer, false, "1");
             Box(Make("Block", 4, -3.5f, 1, 1, sprite: "square"), wall_layer, false, "2");
-            GameObject boost = Box(Make("Boost", 14, -2.5f, 2, 3, sprite: "boost"), 0, true, "1");
+            GameObject boost = Box(Make("Boost", 7, -2.5f, 2, 3, sprite: "boost"), 0, true, "1");
             boost.GetComponent<SpriteRenderer>().color = new Color(0.3f, 0.8f, 1, 1);
             boost.AddComponent<Boost>().boost_2d = new Vector2(0, 1);
 
-            MoveUpDown platform = Box(Make("Platform", 24, 0, 3, 0.5f, sprite: "square"), wall_layer).AddComponent<MoveUpDown>();
+            MoveUpDown platform = Box(Make("Platform", 16, 0, 3, 0.5f, sprite: "square"), wall_layer).AddComponent<MoveUpDown>();
             platform.offset_2d = new Vector2(0, 3);
             platform.speed = 1;
             platform.offset = 0.25f;
-            Make("Spinner", 28, 2, 1, 1, sprite: "spinner").AddComponent<RotateSprite>().rpm = 10;
+            Make("Spinner", 21, 2, 1, 1, sprite: "spinner").AddComponent<RotateSprite>().rpm = 10;
 
-            GameObject finish = Box(Make("Checkpoint", 32, -3.5f, 0.5f, 0.5f, sprite: "finish"), 0, true, "Checkpoint");
+            GameObject finish = Box(Make("Checkpoint", 29, -3.5f, 0.5f, 0.5f, sprite: "finish"), 0, true, "Checkpoint");
             cam.finish_sprite = finish.GetComponent<SpriteRenderer>();
         }
 

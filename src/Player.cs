@@ -139,6 +139,7 @@ public class Player : MonoBehaviour
         gamepad_connected = PlayerPrefs.GetInt("gamepad") == 1;
 
         shake_cam_setting = PlayerPrefs.GetFloat("screen_shake");
+        vibrate_setting = PlayerPrefs.GetFloat("force_feedback");
     }
 
     /// <summary>
@@ -677,10 +678,9 @@ public class Player : MonoBehaviour
             // Land shake
             if (prev_velocity.y < -land_speed_threshhold)
             {
-                // Only the speed beyond the threshold counts: a landing at -30 gives (-30 + 20) *
-                // 0.006 = -0.06. The value is negative, so Min always keeps it and max_land_shake
-                // never applies.
-                cam_script.ShakeCam(0, Mathf.Min(max_land_shake, (prev_velocity.y + land_speed_threshhold)*0.006f), 0.2f);
+                // Only the speed beyond the threshold counts: a landing at -30 gives (30 - 20) *
+                // 0.006 = 0.06, capped at max_land_shake.
+                cam_script.ShakeCam(0, Mathf.Min(max_land_shake, -(prev_velocity.y + land_speed_threshhold)*0.006f), 0.2f);
                 Vibr8(0.1f, 0.5f);
             }
         }
@@ -925,7 +925,7 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Rumble strength is scaled by the screen_shake setting. XInputUpdate turns it off once t has
+    /// Rumble strength is scaled by the force_feedback setting. XInputUpdate turns it off once t has
     /// run out.
     /// </summary>
     private void Vibr8(float t, float pow2)
@@ -933,7 +933,7 @@ public class Player : MonoBehaviour
         if (gamepad_connected)
         {
             // Multiply by setting
-            float pow = (pow2*shake_cam_setting);
+            float pow = (pow2*vibrate_setting);
             
             vibrate = t;
             GamePad.SetVibration(gamepad_index, pow, pow);

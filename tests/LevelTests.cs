@@ -18,10 +18,10 @@ namespace Tests
             Assert.Equal((1, 10), (Cam().zone_num, Cam().level_num));
             Assert.Equal((1, 10), (PlayerPrefs.GetInt("last_zone_played"), PlayerPrefs.GetInt("last_level_played")));
             Assert.Contains("sprite Player Sprite at 0.00 -3.50 scale 1.00 1.00 color 1.00 0.60 0.00 1.00", o);
-            Assert.Contains("sprite Checkpoint at 32.00 -3.50 scale 0.50 0.50 color 1.00 0.60 0.00 1.00", o);
+            Assert.Contains("sprite Checkpoint at 29.00 -3.50 scale 0.50 0.50 color 1.00 0.60 0.00 1.00", o);
             Assert.Contains("sprite Background at 0.00 0.00 scale 20.00 12.00 color 0.10 0.10 0.15 1.00", o);
-            Assert.Contains("sprite Floor at 15.00 -4.50 scale 50.00 1.00 color 0.85 0.85 0.90 1.00", o);
-            Assert.Contains("sprite Spikes at 9.00 -3.75 scale 1.00 0.50 color 1.00 0.20 0.20 1.00", o);
+            Assert.Contains("sprite Floor at 10.50 -9.00 scale 41.00 10.00 color 0.85 0.85 0.90 1.00", o);
+            Assert.Contains("sprite Spikes at -9.50 -3.75 scale 1.00 0.50 color 1.00 0.20 0.20 1.00", o);
             Assert.Contains("sprite Block at 4.00 -3.50 scale 1.00 1.00 color 0.26 0.26 0.30 1.00", o);
             Assert.Contains("sprite Wipe Cover at -2.00 0.00 scale 18.40 12.00", o);
             Assert.DoesNotContain("texture 1118.00", o);
@@ -34,7 +34,7 @@ namespace Tests
         {
             using Session s = Session.Level();
             Assert.Contains("camera 0.00 0.00 size 5.00", s.Play("*1"));
-            Assert.Contains("camera -1.11 0.00 size 5.00", s.Play("Horizontal=-1, *100"));
+            Assert.Contains("camera -1.11 0.00 size 5.00", s.Play("Horizontal=-1, *30"));
         }
 
         [Fact]
@@ -67,15 +67,15 @@ namespace Tests
             Assert.Equal(2, Cam().current_realm);
             Assert.Contains("sound Sound/switch 1.00", o);
             Assert.Contains("sprite Block at 4.00 -3.50 scale 1.00 1.00 color 1.00 1.00 1.00 1.00", o);
-            Assert.Contains("sprite Ledge at -5.00 -1.50 scale 2.00 1.00 color 0.26 0.26 0.30 1.00", o);
-            Assert.Contains("sprite Boost at 14.00 -2.50 scale 2.00 3.00 color 0.30 0.80 1.00 0.30", o);
+            Assert.Contains("sprite Ledge at -4.00 -1.50 scale 2.00 1.00 color 0.26 0.26 0.30 1.00", o);
+            Assert.Contains("sprite Boost at 7.00 -2.50 scale 2.00 3.00 color 0.30 0.80 1.00 0.30", o);
             Assert.Equal((-2f, 0f), (GameObject.Find("Block").transform.position.z, GameObject.Find("Ledge").transform.position.z));
             Assert.Equal((false, true), (GameObject.Find("Block").GetComponent<Collider2D>().isTrigger, GameObject.Find("Ledge").GetComponent<Collider2D>().isTrigger));
 
             o = s.Play("");
             Assert.Equal(1, Cam().current_realm);
             Assert.Contains("sound Sound/switch 1.00", o);
-            Assert.Contains("sprite Boost at 14.00 -2.50 scale 2.00 3.00 color 0.30 0.80 1.00 1.00", o);
+            Assert.Contains("sprite Boost at 7.00 -2.50 scale 2.00 3.00 color 0.30 0.80 1.00 1.00", o);
             Assert.True(GameObject.Find("Block").GetComponent<Collider2D>().isTrigger);
         }
 
@@ -137,7 +137,7 @@ namespace Tests
         {
             using Session s = Session.Level();
             Transform platform = GameObject.Find("Platform").transform;
-            Assert.Contains("sprite Spinner at 28.00 2.00 scale 1.00 1.00 rot -60.00", s.Play("*50"));
+            Assert.Contains("sprite Spinner at 21.00 2.00 scale 1.00 1.00 rot -60.00", s.Play("*50"));
             Assert.Equal(2.5f, platform.position.y, 1);
             s.Play("*50");
             Assert.Equal(2.5f, platform.position.y, 1);

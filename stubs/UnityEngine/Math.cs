@@ -120,6 +120,8 @@ namespace UnityEngine
     {
         static System.Random random = new System.Random();
 
+        public static void InitState(int seed) { random = new System.Random(seed); }
+
         // The upper bound is left out for whole numbers and kept for floats, as in Unity.
         public static int Range(int min, int max) { return random.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
