@@ -23,7 +23,7 @@ namespace UnityEngine
         static bool building;
 
         public static bool quit;
-        public static string resources_dir = Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static readonly string resources_dir = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         /// <summary>
         /// Forgets every object, scene and setting, for a new run that prints to output.
@@ -203,6 +203,7 @@ namespace UnityEngine
             }
 
             Send("Update");
+            coroutines.RemoveAll(c => !c.owner || !c.owner.gameObject.activeInHierarchy);
             foreach (Coroutine c in coroutines.ToArray())
             {
                 if (c.frame < frame && time >= c.resume_time - 1e-6)
@@ -221,7 +222,6 @@ namespace UnityEngine
                 DestroyNow(o);
             }
             to_destroy.Clear();
-            coroutines.RemoveAll(c => !c.owner || !c.owner.gameObject.activeInHierarchy);
 
             if (pending_scene != null)
             {
@@ -300,7 +300,6 @@ namespace UnityEngine
         public static float deltaTime { get { return 0.02f * timeScale; } }
         public static float unscaledDeltaTime { get { return 0.02f; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
-        public static float time { get { return (float)Engine.time; } }
     }
 
     public static class Application
@@ -453,8 +452,7 @@ namespace UnityEngine
                 case ".wav":
                     return new AudioClip(path, File.ReadAllBytes(file));
                 case ".png":
-                    byte[] png = File.ReadAllBytes(file);
-                    return new Texture2D(png[19] | png[18] << 8, png[23] | png[22] << 8) { name = path };
+                    return new Texture2D(1, 1) { name = path };
                 default:
                     return new GUISkin { name = path };
             }

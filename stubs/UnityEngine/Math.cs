@@ -33,8 +33,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y) : this(x, y, 0) { }
-
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -49,7 +47,6 @@ namespace UnityEngine
         internal float z_angle;
 
         public static Quaternion identity { get { return new Quaternion(); } }
-        public Vector3 eulerAngles { get { return new Vector3(0, 0, z_angle); } }
     }
 
     public struct Color
@@ -66,8 +63,6 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
-
-        public Color(float r, float g, float b) : this(r, g, b, 1) { }
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }

@@ -31,16 +31,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public override bool Equals(object o)
-        {
-            return o is Object other && this == other;
-        }
-
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
-
         public static void Destroy(Object o)
         {
             Engine.to_destroy.Add(o);
@@ -92,8 +82,6 @@ namespace UnityEngine
             this.build = build;
         }
 
-        public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return active_self; } }
         public bool activeInHierarchy
         {
             get { return active_self && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }

@@ -41,14 +41,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public int width;
-        public int height;
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
+        public Texture2D(int width, int height) { }
 
         public void SetPixel(int x, int y, Color color) { }
 
