@@ -16,6 +16,7 @@ public class iTween : MonoBehaviour
     private float elapsed;
     private bool running;
     private bool done;
+    private bool local;
     private EaseType ease;
     private Vector3 from;
     private Vector3 to;
@@ -64,7 +65,7 @@ public class iTween : MonoBehaviour
             Destroy(other);
         }
         time = Get("time", args, 1);
-        bool local = kind == "shake" && args["islocal"] is bool b && b;
+        local = kind == "shake" && args["islocal"] is bool b && b;
         from = kind == "scale" ? transform.localScale : local ? transform.localPosition : transform.position;
         to = kind == "shake" ? new Vector3(Get("x", args, 0), Get("y", args, 0), 0) : new Vector3(Get("x", args, from.x), Get("y", args, from.y), from.z);
         if (kind == "move" && args.ContainsKey("speed"))
@@ -126,7 +127,7 @@ public class iTween : MonoBehaviour
                 // A random offset within the amounts, shrinking to nothing, then the start again.
                 float left = end ? 0 : 1 - k;
                 Vector3 shaken = from + new Vector3(UnityEngine.Random.Range(-1f, 1f) * to.x * left, UnityEngine.Random.Range(-1f, 1f) * to.y * left, 0);
-                if (args["islocal"] is bool b && b)
+                if (local)
                 {
                     transform.localPosition = shaken;
                 }

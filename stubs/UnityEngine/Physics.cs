@@ -50,7 +50,7 @@ namespace UnityEngine
         public static Vector2 gravity = new Vector2(0, -9.81f);
         internal static Dictionary<Rigidbody2D, Dictionary<Collider2D, bool>> contacts = new Dictionary<Rigidbody2D, Dictionary<Collider2D, bool>>();
 
-        static IEnumerable<T> Live<T>() where T : Component
+        static List<T> Live<T>() where T : Component
         {
             return Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).Where(c => !c.destroyed).ToList();
         }
@@ -71,7 +71,7 @@ namespace UnityEngine
         internal static void Step()
         {
             float dt = Time.fixedDeltaTime;
-            List<Collider2D> colliders = Live<Collider2D>().ToList();
+            List<Collider2D> colliders = Live<Collider2D>();
             foreach (Rigidbody2D body in Live<Rigidbody2D>().Where(b => !b.isKinematic))
             {
                 body.velocity = body.velocity + (gravity + body.force) * dt;
