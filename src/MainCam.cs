@@ -678,7 +678,7 @@ public class MainCam : MonoBehaviour {
 
 	/// <summary>
 	/// Levels run 1 to 10 per zone. After level 10 the next zone's first level loads if unlocked,
-	/// otherwise the first level in this zone with no saved record.
+	/// otherwise the first level in this zone with no saved record, or level 1 when all ten have one.
 	/// </summary>
 	void LoadNextLevel () {
 		if (level_num < 10) {
@@ -691,7 +691,7 @@ public class MainCam : MonoBehaviour {
 				while (PlayerPrefs.HasKey (zone_num + "-" + i + "_record")) {
 					i++;
 				}
-				SceneManager.LoadScene (zone_num + "-" + i);
+				SceneManager.LoadScene (zone_num + "-" + (i > 10 ? 1 : i));
 			}
 		}
 	}

@@ -126,6 +126,9 @@ namespace Tests
         [Theory]
         [InlineData("int zones_unlocked 2\n", "loaded 2-1")]
         [InlineData("int zones_unlocked 1\nfloat 1-1_record 5\nfloat 1-2_record 5\n", "loaded 1-3")]
+        [InlineData("int zones_unlocked 1\nfloat 1-1_record 5\nfloat 1-2_record 5\nfloat 1-3_record 5\nfloat 1-4_record 5\n"
+            + "float 1-5_record 5\nfloat 1-6_record 5\nfloat 1-7_record 5\nfloat 1-8_record 5\nfloat 1-9_record 5\n"
+            + "float 1-10_record 5\n", "loaded 1-1")]
         public void NextLevelAfterTheTenthGoesToTheNextZoneOrAnUnfinishedLevel(string prefs, string loaded)
         {
             using Session s = Session.Level(prefs, "Vertical=1", "", "Horizontal=-1");
