@@ -63,7 +63,7 @@ namespace Example
                 if (part.StartsWith("*") && int.TryParse(part.Substring(1), out int n)) frames = n;
                 else if (kv.Length == 2 && axes.Contains(kv[0].Trim()) && float.TryParse(kv[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) values[kv[0].Trim()] = v;
                 else if (buttons.Contains(part)) held.Add(part);
-                else Engine.output.WriteLine("error: unknown input '" + part + "'");
+                else Engine.Print("error: unknown input '" + part + "'");
             }
             Input.Set(held, values);
             for (int i = 0; i < frames && !Engine.quit; i++)

@@ -72,7 +72,8 @@ namespace UnityEngine
         {
             float dt = Time.fixedDeltaTime;
             List<Collider2D> colliders = Live<Collider2D>();
-            foreach (Rigidbody2D body in Live<Rigidbody2D>().Where(b => !b.isKinematic))
+            List<Rigidbody2D> bodies = Live<Rigidbody2D>();
+            foreach (Rigidbody2D body in bodies.Where(b => !b.isKinematic))
             {
                 body.velocity = body.velocity + (gravity + body.force) * dt;
                 body.force = Vector2.zero;
@@ -102,7 +103,7 @@ namespace UnityEngine
             {
                 contacts.Remove(gone);
             }
-            foreach (Rigidbody2D body in Live<Rigidbody2D>())
+            foreach (Rigidbody2D body in bodies)
             {
                 Collider2D own = body.GetComponent<Collider2D>();
                 if (own == null) continue;
