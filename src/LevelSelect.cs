@@ -69,7 +69,7 @@ public class LevelSelect : MonoBehaviour
     void Update()
     {
         Timers();
-        this.Controls();
+        Controls();
     }
 
     void OnGUI()
@@ -194,8 +194,8 @@ public class LevelSelect : MonoBehaviour
                 boxes[i - 1].GetComponentsInChildren<SpriteRenderer>()[1].enabled = false;
             }
         }
-        boxes[focus - 1].GetComponentsInChildren<SpriteRenderer>()[0].color = new Color(1f,1f,1f,1f);
-        boxes[focus - 1].GetComponentsInChildren<SpriteRenderer>()[1].color = new Color(1f, 1f, 1f, 1f);
+        boxes[focus - 1].GetComponentsInChildren<SpriteRenderer>()[0].color = Color.white;
+        boxes[focus - 1].GetComponentsInChildren<SpriteRenderer>()[1].color = Color.white;
 
         levels_completed = zone_completed;
 
