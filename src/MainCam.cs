@@ -194,17 +194,13 @@ public class MainCam : MonoBehaviour {
 	/// </summary>
 	bool switch_case {
 		get {
-			bool a = false;
-
 			if (gamepad_mode == 0) {
-				a = (Input.GetButton("Switch") && current_realm != 2) ||
+				return (Input.GetButton("Switch") && current_realm != 2) ||
 					 (!Input.GetButton("Switch") && current_realm != 1);
 			} else {
-				a = (Input.GetAxisRaw ("Switch Trigger") != 0 && current_realm != 2) ||
+				return (Input.GetAxisRaw ("Switch Trigger") != 0 && current_realm != 2) ||
 					 (Input.GetAxisRaw ("Switch Trigger") == 0 && current_realm != 1);
 			}
-
-			return a;
 		}
 	}
 
@@ -353,7 +349,7 @@ public class MainCam : MonoBehaviour {
 		// Half the view size in world units: y_bound is the orthographic size, x_bound scales it
 		// by aspect, e.g. size 5 at 16:9 gives about 8.89.
 		y_bound = GetComponent<Camera> ().orthographicSize;
-		x_bound = ((float)Screen.width / (float)Screen.height) * y_bound;
+		x_bound = ((float)Screen.width / Screen.height) * y_bound;
 
 		min_x = min_x_transform.position.x;
 		max_x = max_x_transform.position.x;
